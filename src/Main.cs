@@ -67,10 +67,8 @@ public class Main : MonoBehaviour
     var scale = 100f;
     go.transform.localScale = new Vector3(scale, scale, scale);
 
-    // Random.Range(-1, 1) is the int overload and returns only -1 or 0, so the sideways push never
-    // points to +x.
     go.GetComponent<Rigidbody>().AddForce(
-      new Vector3(UnityEngine.Random.Range(- 1, 1), 0, UnityEngine.Random.Range(-0.2f, 0.2f)) *
+      new Vector3(UnityEngine.Random.Range(-1f, 1f), 0, UnityEngine.Random.Range(-0.2f, 0.2f)) *
       UnityEngine.Random.Range(5000, 15000));
 
     blackStars.Enqueue(go);

@@ -107,8 +107,7 @@ public class Player : MonoBehaviour
     shooting = true;
 
     var MAX_PULSES = 100;
-    // Integer division gives 1; doubled, 100 pulses span 200 degrees starting at 270.
-    float step = 180 / MAX_PULSES;
+    float step = 180f / MAX_PULSES;
     
     var currentAngle = 270f;
 
@@ -164,9 +163,7 @@ public class Player : MonoBehaviour
     textColor = Color.yellow;
     Invoke("RestoreTextColor", 0.5f);
 
-    // Destruction begins only once the value drops below zero, so a value of exactly 0 does not
-    // trigger it.
-    if (integrity < 0) {
+    if (integrity <= 0) {
       integrity = 0;
       StartDestruction();
     }

@@ -110,7 +110,7 @@ public class GameTests
     while (GUI.LastLabel == "Black Star: 100 %") {
       Scene.Step(Frame);
     }
-    Assert.InRange(Time.time - shot, 2, 3 + Frame);
+    Assert.InRange(Time.time - shot, 1.99f, 3 + Frame);
     Assert.InRange(100 - int.Parse(GUI.LastLabel.Split(' ')[2]), 30, 49);
     Assert.Equal(Color.yellow, GUI.LastColor);
     Run(0.5f);

@@ -170,6 +170,8 @@ public class Main : MonoBehaviour
     }
 
     for (int i = 0; i < cubesToDelete; i++) {
+      // Each cube has its own material, which Unity does not destroy with the cube.
+      Destroy(cubes[i].GetComponent<MeshRenderer>().material);
       Destroy(cubes[i]);
     }
     

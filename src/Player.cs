@@ -137,6 +137,10 @@ public class Player : MonoBehaviour
 
   void StartDestruction()
   {
+    // Shots after 0 % call this again; one black star is enough.
+    if (blackStar != null) {
+      return;
+    }
     blackStar = Instantiate(BlackStarPrefab);
     blackStar.transform.position = new Vector3(0, 0, 1000);
 

@@ -46,6 +46,7 @@ public class GameTests
     }
     Assert.Equal(4000, Cubes().Length);
     Assert.DoesNotContain(first[0], Scene.Objects);
+    Assert.True(first[0].GetComponent<MeshRenderer>().material == null);
   }
 
   [Fact]
@@ -120,7 +121,7 @@ public class GameTests
     }
     Assert.Equal("Black Star: 0 %", GUI.LastLabel);
     Assert.True(Application.HasQuit);
-    Assert.True(Named("BlackStar").Last().transform.localScale.x >= 2000);
+    Assert.Contains(Named("BlackStar"), star => star.transform.localScale.x >= 2000);
     Assert.Equal(Color.white, Named("Player")[0].GetComponent<Camera>().backgroundColor);
   }
 

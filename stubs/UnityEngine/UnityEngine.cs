@@ -84,11 +84,20 @@ public class Object
     return copy;
   }
 
-  public static void Destroy(GameObject go)
+  internal bool destroyed;
+
+  public static void Destroy(Object obj)
   {
-    Scene.Objects.Remove(go);
-    go.destroyed = true;
+    Scene.Objects.Remove(obj as GameObject);
+    obj.destroyed = true;
   }
+
+  // As in Unity, a destroyed object compares equal to null.
+  static object Alive(Object o) => o is null || o.destroyed ? null : o;
+  public static bool operator ==(Object a, Object b) => Alive(a) == Alive(b);
+  public static bool operator !=(Object a, Object b) => Alive(a) != Alive(b);
+  public override bool Equals(object o) => base.Equals(o);
+  public override int GetHashCode() => base.GetHashCode();
 }
 
 public enum PrimitiveType { Cube }
@@ -97,7 +106,6 @@ public class GameObject : Object
 {
   public Transform transform = new Transform();
   internal List<Component> components = new List<Component>();
-  internal bool destroyed;
 
   internal Component Add(Component c)
   {
@@ -196,7 +204,7 @@ public class MeshRenderer : Component
   public Material material;
 }
 
-public class Material
+public class Material : Object
 {
   public Color color;
 

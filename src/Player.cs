@@ -130,7 +130,7 @@ public class Player : MonoBehaviour
 
     Invoke("StopShooting", shootAudioSource.clip.length);
     // Every shot queues one removal 10 seconds later, so pulse sets are destroyed in firing order.
-    Invoke("DestroyLastPulses", 10);
+    Invoke("DestroyOldestPulses", 10);
     // The int overload returns 2 or 3 seconds.
     Invoke("DecreaseIntegrity", Random.Range(2, 4));
   }
@@ -178,7 +178,7 @@ public class Player : MonoBehaviour
     textColor = Color.white;
   }
 
-  void DestroyLastPulses()
+  void DestroyOldestPulses()
   {
     if (pulses.Count == 0) {
       return;
